@@ -1,0 +1,40 @@
+using UnityEngine;
+
+/// <summary>
+/// One asset lists every selectable language; TSLocalization loads it from Resources when none is
+/// assigned.
+/// </summary>
+[CreateAssetMenu(menuName = "TSLocalization/Test", fileName = "LocalizationTest")]
+[System.Serializable]
+public class LocalizationSettings : ScriptableObject
+{
+  public System.Collections.Generic.List<LanguageSetting> languageSettings = new System.Collections.Generic.List<LanguageSetting>();
+}
+
+[System.Serializable]
+public class LanguageSetting
+{
+  public string name;
+  public string languageString;
+
+  public Font font;
+  /// <summary>
+  /// Matched against Application.systemLanguage at start; Unknown never matches a real system
+  /// language.
+  /// </summary>
+  public SystemLanguage unityRepresentative = SystemLanguage.Unknown;
+
+  /// <summary>
+  /// Font names are tried in order, and the first one installed on the device wins.
+  /// </summary>
+  public System.Collections.Generic.List<string> useDefaultAndroidFonts = new System.Collections.Generic.List<string>();
+  public System.Collections.Generic.List<string> useDefaultiOSFonts = new System.Collections.Generic.List<string>();
+  public System.Collections.Generic.List<string> useDefaultStandard = new System.Collections.Generic.List<string>();
+
+  /// <summary>
+  /// Per font size cache filled at run time by TSLocalization.GetFont and kept out of the
+  /// inspector.
+  /// </summary>
+  [HideInInspector]
+  public System.Collections.Generic.Dictionary<int, Font> loadedFonts = new System.Collections.Generic.Dictionary<int, Font>();
+}
