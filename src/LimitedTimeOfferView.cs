@@ -66,8 +66,8 @@ public class LimitedTimeOfferView : MonoBehaviour
     storeButtonView.gameObject.SetActive(false);
     fallbackPackbuttonView.gameObject.SetActive(false);
     //Set the pack ids by the limited_offer_pack_1 and limited_offer_pack_2 keys in the IapPacks tab of the datasheet
-    packId1 = DataSheet.IAPPacks.GetPackIdByLimitedOfferKey("limited_offer_pack_2");
-    packId2 = DataSheet.IAPPacks.GetPackIdByLimitedOfferKey("limited_offer_pack_1");
+    packId1 = DataSheet.IAPPacks.GetPackIdByLimitedOfferKey("limited_offer_pack_1");
+    packId2 = DataSheet.IAPPacks.GetPackIdByLimitedOfferKey("limited_offer_pack_2");
     //Set the store iap by the limited_offer_diamonds key in the StoreItems tab of the datasheet
     iapToShow = DataSheet.StoreItems.GetStoreIAPByLimitedOffeyKey("limited_offer_diamonds");
     //Log error if iapToShow is not set
@@ -93,7 +93,7 @@ public class LimitedTimeOfferView : MonoBehaviour
   private void OnEnable()
   {
     //If the selected gender is not female show the boy fallback pack by default
-    if (PlayerData.CharacterSkinSelections.GetSelectedGender() == CharacterGender.Female)
+    if (PlayerData.CharacterSkinSelections.GetSelectedGender() == Sex.Female)
     {
       packIdFallback = DataSheet.Settings.GetInt("limited_time_is_over_girl_pack_id");
     }

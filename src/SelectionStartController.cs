@@ -254,7 +254,7 @@ public class SelectionStartController : MonoBehaviour
 			if (showFrequency != -1 && !PlayerData.HasUsedForcedTryoutToday)
 			{
 				string maleId = DataSheet.Settings.Get("forced_recommended_ride_or_character_male");
-				string femaleId = DataSheet.Settings.Get("forced_recommended_ride_or_character_male");
+				string femaleId = DataSheet.Settings.Get("forced_recommended_ride_or_character_female");
 
 				// If the player already has any of these unlocked, don't show and act as if they already used the popup for today
 				bool hasRideUnlocked = PlayerData.RideUnlocks.HasUnlocked(maleId) || PlayerData.RideUnlocks.HasUnlocked(femaleId);

@@ -73,8 +73,8 @@ public class TabBarMenuHandler : MonoBehaviour
 		{
 			for (int a = 0; a < selectionList.Count; ++a)
 			{
-				// The image is shown for every tab except the selected one.
-				selectionList[a].selectedImage.SetActive(a != index);
+				// Only the selected tab shows its image.
+				selectionList[a].selectedImage.SetActive(a == index);
 			}
 		}
 		

@@ -1,0 +1,8 @@
+// Shared coroutine waits.
+public static class CoroutineUtil
+{
+	public static UnityEngine.WaitForSecondsRealtime WaitForSecondsRealtime(float seconds)
+	{
+		return new UnityEngine.WaitForSecondsRealtime(seconds);
+	}
+}

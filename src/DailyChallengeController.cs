@@ -1,0 +1,5 @@
+// Keeps the player's daily challenge state.
+public class DailyChallengeController : Singleton<DailyChallengeController>
+{
+	public League League;
+}

@@ -1,0 +1,4 @@
+// The level editor's world selection screen.
+public class SelectWorldViewController : ViewController
+{
+}

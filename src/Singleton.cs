@@ -1,0 +1,23 @@
+using UnityEngine;
+
+// One instance for the whole game: found when one is live, else created on its own object.
+public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
+{
+	private static T instance;
+
+	public static T Instance
+	{
+		get
+		{
+			if (instance == null)
+			{
+				instance = FindObjectOfType<T>();
+				if (instance == null)
+				{
+					instance = new GameObject(typeof(T).Name).AddComponent<T>();
+				}
+			}
+			return instance;
+		}
+	}
+}
