@@ -364,7 +364,7 @@ public class TrackPiece : Piece
 		for (int bin = 0; bin < bins.Length; ++bin)
 		{
 			int binBelow = Mathf.Max(0, bin - 1);
-			// The exclusive upper limit is bin + 2, at most bins.Length, so this bin and the one above are
+			// The exclusive upper limit is bin + 2, so the current bin and the one above are
 			// scanned; both need welds shorter than the 0.5 slice width.
 			int binAbove = Mathf.Min(bins.Length, bin + 2);
 			for (int vert = 0; vert < bins[bin].Vertices.Count; ++vert)

@@ -1,5 +1,4 @@
-// Stand-in for the Spil Games SDK (SpilGames.Unity.Base.SDK): ads are watched to the end at once
-// while available; wallet events are recorded.
+// Stand-in for the Spil Games SDK (SpilGames.Unity.Base.SDK): available ads are watched at once; wallet events recorded.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using EventData = System.Collections.Generic.IDictionary<string, object>;
 
 namespace UnityEngine.Analytics
 {
@@ -18,7 +19,7 @@ namespace UnityEngine.Analytics
 		public static readonly List<LoggedEvent> Events = new List<LoggedEvent>();
 
 		// Standard parameters (name, value pairs; null values left out) come before the caller's data.
-		internal static AnalyticsResult Record(string name, IDictionary<string, object> eventData, params object[] standard)
+		internal static AnalyticsResult Record(string name, EventData eventData, params object[] standard)
 		{
 			var parameters = new Dictionary<string, object>();
 			for (int i = 0; i + 1 < standard.Length; i += 2)
@@ -30,21 +31,21 @@ namespace UnityEngine.Analytics
 			return AnalyticsResult.Ok;
 		}
 
-		public static AnalyticsResult Custom(string eventName, IDictionary<string, object> eventData = null) { return Record(eventName, eventData); }
+		public static AnalyticsResult Custom(string eventName, EventData eventData = null) { return Record(eventName, eventData); }
 
-		public static AnalyticsResult TutorialStart(string tutorialId = null, IDictionary<string, object> eventData = null) { return Record("tutorial_start", eventData, "tutorial_id", tutorialId); }
-		public static AnalyticsResult TutorialComplete(string tutorialId = null, IDictionary<string, object> eventData = null) { return Record("tutorial_complete", eventData, "tutorial_id", tutorialId); }
-		public static AnalyticsResult TutorialStep(int stepIndex, string tutorialId = null, IDictionary<string, object> eventData = null) { return Record("tutorial_step", eventData, "step_index", stepIndex, "tutorial_id", tutorialId); }
+		public static AnalyticsResult TutorialStart(string tutorialId = null, EventData eventData = null) { return Record("tutorial_start", eventData, "tutorial_id", tutorialId); }
+		public static AnalyticsResult TutorialComplete(string tutorialId = null, EventData eventData = null) { return Record("tutorial_complete", eventData, "tutorial_id", tutorialId); }
+		public static AnalyticsResult TutorialStep(int stepIndex, string tutorialId = null, EventData eventData = null) { return Record("tutorial_step", eventData, "step_index", stepIndex, "tutorial_id", tutorialId); }
 
-		public static AnalyticsResult LevelStart(string levelName, IDictionary<string, object> eventData = null) { return Record("level_start", eventData, "level_name", levelName); }
-		public static AnalyticsResult LevelQuit(string levelName, IDictionary<string, object> eventData = null) { return Record("level_quit", eventData, "level_name", levelName); }
-		public static AnalyticsResult LevelComplete(string levelName, IDictionary<string, object> eventData = null) { return Record("level_complete", eventData, "level_name", levelName); }
-		public static AnalyticsResult LevelFail(string levelName, IDictionary<string, object> eventData = null) { return Record("level_fail", eventData, "level_name", levelName); }
+		public static AnalyticsResult LevelStart(string levelName, EventData eventData = null) { return Record("level_start", eventData, "level_name", levelName); }
+		public static AnalyticsResult LevelQuit(string levelName, EventData eventData = null) { return Record("level_quit", eventData, "level_name", levelName); }
+		public static AnalyticsResult LevelComplete(string levelName, EventData eventData = null) { return Record("level_complete", eventData, "level_name", levelName); }
+		public static AnalyticsResult LevelFail(string levelName, EventData eventData = null) { return Record("level_fail", eventData, "level_name", levelName); }
 	}
 
 	public static class Analytics
 	{
 		public static AnalyticsResult CustomEvent(string customEventName) { return AnalyticsEvent.Record(customEventName, null); }
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData) { return AnalyticsEvent.Record(customEventName, eventData); }
+		public static AnalyticsResult CustomEvent(string customEventName, EventData eventData) { return AnalyticsEvent.Record(customEventName, eventData); }
 	}
 }

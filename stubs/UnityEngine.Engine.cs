@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): the frame loop, script messages, coroutines, time,
-// Application and Debug, and the host API (EngineHost) that Unity has no counterpart of.
+// Stand-in for the Unity engine (UnityEngine): frame loop and host API (EngineHost), messages, coroutines, Application, Debug.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -94,7 +93,9 @@ namespace UnityEngine
 				return;
 			try
 			{
-				m.Invoke(target, null);
+				// A message that returns IEnumerator (IEnumerator Start...) runs as a coroutine.
+				if (m.Invoke(target, null) is IEnumerator routine && target is MonoBehaviour b)
+					b.StartCoroutine(routine);
 			}
 			catch (TargetInvocationException e)
 			{

@@ -82,8 +82,6 @@ namespace UnityEngine
 		public static Vector4 zero { get { return new Vector4(0, 0, 0, 0); } }
 		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0); }
 		public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
-
-		public override string ToString() { return string.Format("({0:F2}, {1:F2}, {2:F2}, {3:F2})", x, y, z, w); }
 	}
 
 	[Serializable]
@@ -178,8 +176,6 @@ namespace UnityEngine
 
 		public static bool operator ==(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w > 0.999999f; }
 		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-
-		public override string ToString() { return string.Format("({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w); }
 	}
 
 	// Fields are m<row><column>; this[index] counts column by column.
@@ -292,14 +288,6 @@ namespace UnityEngine
 				return FromArray(m);
 			}
 		}
-
-		public override string ToString()
-		{
-			string s = string.Empty;
-			for (int row = 0; row < 4; row++)
-				s += string.Format("{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n", this[row, 0], this[row, 1], this[row, 2], this[row, 3]);
-			return s;
-		}
 	}
 
 	[Serializable]
@@ -319,8 +307,6 @@ namespace UnityEngine
 		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
 		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
 		public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
-
-		public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
 	}
 
 	public static class Mathf

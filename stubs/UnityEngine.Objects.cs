@@ -187,6 +187,14 @@ namespace UnityEngine
 			return null;
 		}
 
+		public T[] GetComponents<T>()
+		{
+			var found = new List<T>();
+			foreach (Component c in components)
+				if (c is T t && !c.destroyed) found.Add(t);
+			return found.ToArray();
+		}
+
 		internal GameObject CloneTree(Dictionary<Object, Object> map)
 		{
 			var copy = new GameObject(name);
@@ -251,6 +259,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
+		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 
 		internal virtual void Refresh() { }
 

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): Resources, JsonUtility and the serialization rules
-// that JsonUtility and Instantiate share.
+// Stand-in for the Unity engine (UnityEngine): Resources, JsonUtility and Unity's serialization rules.
 using System;
 using System.Collections;
 using System.Collections.Generic;
