@@ -94,7 +94,6 @@ namespace UnityEngine
 
 		public static Color white { get { return new Color(1, 1, 1); } }
 		public static Color black { get { return new Color(0, 0, 0); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 		public static Color red { get { return new Color(1, 0, 0); } }
 		public static Color green { get { return new Color(0, 1, 0); } }
 		public static Color blue { get { return new Color(0, 0, 1); } }
@@ -216,14 +215,6 @@ namespace UnityEngine
 			float[] a = ToArray();
 			int i = index * 4;
 			return new Vector4(a[i], a[i + 1], a[i + 2], a[i + 3]);
-		}
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			float[] a = ToArray();
-			int i = index * 4;
-			a[i] = column.x; a[i + 1] = column.y; a[i + 2] = column.z; a[i + 3] = column.w;
-			this = FromArray(a);
 		}
 
 		public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)

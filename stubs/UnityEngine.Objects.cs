@@ -442,23 +442,16 @@ namespace UnityEngine
 
 	public class Texture2D : Object
 	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-
-		public int width { get; private set; }
-		public int height { get; private set; }
+		public Texture2D(int width, int height) { }
 	}
 
 	public class Shader : Object
 	{
-		Shader(string name) { this.name = name; }
-		public static Shader Find(string name) { return new Shader(name); }
 	}
 
 	public class Material : Object
 	{
-		public Material(Shader shader) { this.shader = shader; }
-
-		public Shader shader { get; set; }
+		public Material(Shader shader) { }
 	}
 
 	public class TextAsset : Object
