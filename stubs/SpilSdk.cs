@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace SpilGames.Unity.Base.SDK
 {
-	public enum enumAdType { RewardVideo, Interstitial }
+	public enum enumAdType { RewardVideo }
 
 	public static class SpilAds
 	{

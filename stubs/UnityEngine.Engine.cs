@@ -18,7 +18,7 @@ namespace UnityEngine
 		// One frame: pending Start calls, Update, then coroutine steps.
 		public static void RunFrame()
 		{
-			Time.NextFrame();
+			Time.frameCount++;
 			foreach (MonoBehaviour b in behaviours.ToArray())
 				if (b.live && !b.started && Messages.Allowed(b))
 				{
@@ -199,15 +199,7 @@ namespace UnityEngine
 		static readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 
 		internal static double Realtime { get { return clock.Elapsed.TotalSeconds; } }
-		public static float realtimeSinceStartup { get { return (float)Realtime; } }
-		public static int frameCount { get; private set; }
-		public static float time { get; private set; }
-
-		internal static void NextFrame()
-		{
-			time = realtimeSinceStartup;
-			frameCount++;
-		}
+		public static int frameCount { get; internal set; }
 	}
 
 	public enum RuntimePlatform

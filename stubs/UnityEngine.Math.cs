@@ -95,8 +95,6 @@ namespace UnityEngine
 		public static Color white { get { return new Color(1, 1, 1); } }
 		public static Color black { get { return new Color(0, 0, 0); } }
 		public static Color red { get { return new Color(1, 0, 0); } }
-		public static Color green { get { return new Color(0, 1, 0); } }
-		public static Color blue { get { return new Color(0, 0, 1); } }
 
 		public static bool operator ==(Color x, Color y) { return new Vector3(x.r - y.r, x.g - y.g, x.b - y.b).sqrMagnitude + (x.a - y.a) * (x.a - y.a) < 9.99999944E-11f; }
 		public static bool operator !=(Color x, Color y) { return !(x == y); }
@@ -139,8 +137,6 @@ namespace UnityEngine
 			return n > 0 ? new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n) : identity;
 		}
 
-		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
 		// Turns Z onto forward and Y as near upwards as it goes.
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
 		{
@@ -177,7 +173,7 @@ namespace UnityEngine
 		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 	}
 
-	// Fields are m<row><column>; this[index] counts column by column.
+	// Fields are m<row><column>.
 	[Serializable]
 	public struct Matrix4x4
 	{
@@ -201,14 +197,6 @@ namespace UnityEngine
 			return new Matrix4x4(new Vector4(a[0], a[1], a[2], a[3]), new Vector4(a[4], a[5], a[6], a[7]),
 				new Vector4(a[8], a[9], a[10], a[11]), new Vector4(a[12], a[13], a[14], a[15]));
 		}
-
-		public float this[int index]
-		{
-			get { return ToArray()[index]; }
-			set { float[] a = ToArray(); a[index] = value; this = FromArray(a); }
-		}
-
-		public float this[int row, int column] { get { return this[row + column * 4]; } set { this[row + column * 4] = value; } }
 
 		public Vector4 GetColumn(int index)
 		{
@@ -289,15 +277,16 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
-		public Vector3 size { get { return m_Extents * 2; } set { m_Extents = value * 0.5f; } }
-		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
-		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+		public Vector3 size { get { return m_Extents * 2; } }
+		public Vector3 min { get { return m_Center - m_Extents; } }
+		public Vector3 max { get { return m_Center + m_Extents; } }
 
-		public void SetMinMax(Vector3 min, Vector3 max) { m_Extents = (max - min) * 0.5f; m_Center = min + m_Extents; }
-		public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-		public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
+		public void Encapsulate(Vector3 point)
+		{
+			Vector3 low = Vector3.Min(min, point), high = Vector3.Max(max, point);
+			m_Extents = (high - low) * 0.5f;
+			m_Center = low + m_Extents;
+		}
 	}
 
 	public static class Mathf

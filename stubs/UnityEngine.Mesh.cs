@@ -81,10 +81,8 @@ namespace UnityEngine
 		public int[] GetIndices(int submesh) { return (int[])indices[submesh].Clone(); }
 		public MeshTopology GetTopology(int submesh) { return topologies[submesh]; }
 
-		public void SetIndices(int[] indices, MeshTopology topology, int submesh) { SetIndices(indices, topology, submesh, true); }
-
 		// Unlike Unity, a submesh past the end grows subMeshCount.
-		public void SetIndices(int[] indices, MeshTopology topology, int submesh, bool calculateBounds)
+		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
 		{
 			if (submesh < 0)
 				throw new IndexOutOfRangeException("Submesh index out of range.");
@@ -98,8 +96,7 @@ namespace UnityEngine
 				subMeshCount = submesh + 1;
 			this.indices[submesh] = (int[])indices.Clone();
 			topologies[submesh] = topology;
-			if (calculateBounds)
-				RecalculateBounds();
+			RecalculateBounds();
 		}
 
 		public void RecalculateBounds()
@@ -112,7 +109,7 @@ namespace UnityEngine
 
 		// Vertices and normals (and tangent directions) are moved by each instance's matrix when
 		// useMatrices; a channel that only some meshes have is filled with defaults (colors white).
-		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true, bool hasLightmapData = false)
+		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes = true, bool useMatrices = true)
 		{
 			var parts = new List<CombineInstance>();
 			foreach (CombineInstance c in combine)

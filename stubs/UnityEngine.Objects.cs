@@ -173,26 +173,13 @@ namespace UnityEngine
 			return c;
 		}
 
-		public T GetComponent<T>()
-		{
-			foreach (Component c in components)
-				if (c is T t && !c.destroyed) return t;
-			return default(T);
-		}
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 
 		public Component GetComponent(Type type)
 		{
 			foreach (Component c in components)
 				if (type.IsInstanceOfType(c) && !c.destroyed) return c;
 			return null;
-		}
-
-		public T[] GetComponents<T>()
-		{
-			var found = new List<T>();
-			foreach (Component c in components)
-				if (c is T t && !c.destroyed) found.Add(t);
-			return found.ToArray();
 		}
 
 		internal GameObject CloneTree(Dictionary<Object, Object> map)
@@ -259,7 +246,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 
 		internal virtual void Refresh() { }
 
@@ -290,7 +276,6 @@ namespace UnityEngine
 		public Quaternion localRotation { get { return rotation0; } set { rotation0 = value; } }
 		public Vector3 localScale { get { return scale0; } set { scale0 = value; } }
 
-		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
 
@@ -318,8 +303,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 lossyScale { get { return parentTransform == null ? scale0 : Vector3.Scale(parentTransform.lossyScale, scale0); } }
-
-		public void SetParent(Transform p) { SetParent(p, true); }
 
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
@@ -472,8 +455,6 @@ namespace UnityEngine
 		public Font() { }
 		public Font(string name) { this.name = name; }
 
-		public int fontSize { get; private set; }
-
 		// The machine's font families, as fc-list names them.
 		public static string[] GetOSInstalledFontNames()
 		{
@@ -502,7 +483,7 @@ namespace UnityEngine
 
 		public static Font CreateDynamicFontFromOSFont(string fontname, int size)
 		{
-			return new Font(fontname) { fontSize = size };
+			return new Font(fontname);
 		}
 	}
 

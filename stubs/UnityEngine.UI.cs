@@ -3,14 +3,7 @@ using System;
 
 namespace UnityEngine.UI
 {
-	public abstract class Graphic : MonoBehaviour
-	{
-		[SerializeField] Color m_Color = Color.white;
-
-		public Color color { get { return m_Color; } set { m_Color = value; } }
-	}
-
-	public class Text : Graphic
+	public class Text : MonoBehaviour
 	{
 		[SerializeField] string m_Text = string.Empty;
 		[SerializeField] Font m_Font;
@@ -21,7 +14,7 @@ namespace UnityEngine.UI
 		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
 	}
 
-	public class Image : Graphic
+	public class Image : MonoBehaviour
 	{
 		[SerializeField] float m_FillAmount = 1;
 
