@@ -25,9 +25,8 @@ public class ParsedLocalizationRow
   /// </summary>
   public string Get(bool emptyStringIfNotExists = false)
   {
-    var result = value;
+    var result = value ?? string.Empty;
 
-    // When emptyStringIfNotExists is set and value is null, the next line reads Length on null.
     if (string.IsNullOrEmpty(result) && !emptyStringIfNotExists)
       return translationKey;
 
@@ -124,8 +123,8 @@ public class DaltavikLocalizationRow
     }
 
     // Only null falls back here; an empty string is returned as it is.
-    if (result == null && !emptyStringIfNotExists)
-      return stringName;
+    if (result == null)
+      return emptyStringIfNotExists ? string.Empty : stringName;
 
     if (lengthRestriction > 0 && result.Length > lengthRestriction)
       result = result.Substring(0, lengthRestriction);

@@ -157,24 +157,24 @@ public class TrackPiece : Piece
 		// Find closest start and end
 		Pieces.Sort((TrackPiece p1, TrackPiece p2) => {
 			Vector3 v1 = GetSnapVector(p1, true);
-			return (int)(v1.sqrMagnitude - GetSnapVector(p2, true).sqrMagnitude);
+			return v1.sqrMagnitude.CompareTo(GetSnapVector(p2, true).sqrMagnitude);
 		});
 
 		TrackPiece start = null;
 		for (int i = 0; i < Pieces.Count; ++i)
-			if ((Pieces[i].Neighbors[1] == null) || (Pieces[i].Neighbors[1] == this)) {
+			if ((Pieces[i] != this) && ((Pieces[i].Neighbors[1] == null) || (Pieces[i].Neighbors[1] == this))) {
 				start = Pieces[i];
 				break;
 			}
 
 		Pieces.Sort((TrackPiece p1, TrackPiece p2) => {
 			Vector3 v1 = GetSnapVector(p1, false);
-			return (int)(v1.sqrMagnitude - GetSnapVector(p2, false).sqrMagnitude);
+			return v1.sqrMagnitude.CompareTo(GetSnapVector(p2, false).sqrMagnitude);
 		});
 
 		TrackPiece end = null;
 		for (int i = 0; i < Pieces.Count; ++i)
-			if ((Pieces[i].Neighbors[0] == null) || (Pieces[i].Neighbors[0] == this)) {
+			if ((Pieces[i] != this) && ((Pieces[i].Neighbors[0] == null) || (Pieces[i].Neighbors[0] == this))) {
 				end = Pieces[i];
 				break;
 			}
@@ -196,7 +196,7 @@ public class TrackPiece : Piece
 				SetNeighbor(null, false);
 			}
 		} else {
-			// A zero vector means no candidate or this piece itself, so it never counts as a snap.
+			// A zero vector means no candidate, so it never counts as a snap.
 			if ((startv != Vector3.zero) && (startv.sqrMagnitude < endv.sqrMagnitude) && (startv.sqrMagnitude < (SnapDistance * SnapDistance))) {
 				SnapToPiece(start, true);
 				SetNeighbor(start, true);

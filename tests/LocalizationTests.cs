@@ -92,6 +92,7 @@ public class LocalizationTests
 		Assert.Equal("nosuchkey", TSLocalization.GetTranslation("No Such Key"));
 		Assert.Equal("", TSLocalization.GetTranslation("No Such Key", true));
 		Assert.Equal("k", new ParsedLocalizationRow { translationKey = "k", value = "" }.Get());
+		Assert.Equal("", new ParsedLocalizationRow { translationKey = "k", lengthRestriction = 5 }.Get(true));
 		Assert.Equal("Inste", new ParsedLocalizationRow { translationKey = "k", lengthRestriction = 5, value = "Instellingen" }.Get());
 		SetStatic("useTestLocalization", true);
 		try { Assert.Equal("*********", TSLocalization.GetTranslation("menu_play")); }
@@ -188,10 +189,10 @@ public class LocalizationTests
 	[Fact]
 	public void RowFallsBackToItsName()
 	{
-		var row = new DaltavikLocalizationRow { stringName = "menu_play", enus = "", nlnl = "Spelen" };
+		var row = new DaltavikLocalizationRow { stringName = "menu_play", lengthRestriction = 5, enus = "", nlnl = "Spelen" };
 		Assert.Equal("menu_play", row.Get(new LanguageSetting { languageString = "xx-XX" }));
 		Assert.Equal("menu_play", row.Get(new LanguageSetting { languageString = "fr-FR" }));
-		Assert.Null(row.Get(new LanguageSetting { languageString = "fr-FR" }, true));
+		Assert.Equal("", row.Get(new LanguageSetting { languageString = "fr-FR" }, true));
 		Assert.Equal("", row.Get(new LanguageSetting { languageString = "en-US" }));
 	}
 

@@ -79,6 +79,9 @@ public class TrackTests
 			Assert.Equal(new Vector2(-q.z, k.Acceleration), col.uv[v]);
 			Assert.Equal(new Vector2(q.x, q.z), col.uv2[v]);
 		}
+		// A handle on its end point still gives the direction there.
+		p.Curve.P1 = Vector3.zero;
+		Near(new Vector3(8, 1, 0).normalized, p.Curve.EvaluateUpFrameED(0).GetColumn(0));
 	}
 
 	[Fact]
@@ -147,6 +150,13 @@ public class TrackTests
 		Assert.Null(b.Neighbors[0]);
 		Assert.Equal("", a.Data.Neighbors[1] + b.Data.Neighbors[0]);
 		Assert.Equal(12, MeshOf(b).vertexCount);
+		// A short piece dropped alone stays put; one dropped near two free ends takes the nearer.
+		TrackPiece small = Piece(5, 5), high = Piece(30, 0.75f), c = Piece(40.05f, 0.7f);
+		small.transform.localScale = new Vector3(0.2f, 1, 1);
+		c.Snap();
+		small.Snap();
+		Assert.Equal(new Vector3(5, 5, 0), small.transform.position);
+		Assert.Equal(new Vector3(40, 0.75f, 0), c.transform.position);
 	}
 
 	[Fact]

@@ -47,6 +47,9 @@ namespace Topology
 			double clamped = (t < 0)? 0:((t > 1)? 1:t);
 			double u = ToParameter(clamped);
 			tangent = Derivative(u).normalized;
+			// A handle on its end point gives no derivative there: head for the next point that differs.
+			for (int i = 2; tangent == Vector3.zero && i < 4; ++i)
+				tangent = ((u < 0.5)? built[i] - P0:P3 - built[3 - i]).normalized;
 			return Bezier(u) + tangent * (float)((t - clamped) * Length);
 		}
 
