@@ -12,7 +12,7 @@ public class GameController : Singleton<GameController>
 
 	private void Awake()
 	{
-		DataSheet = JsonUtility.FromJson<ParsedDataSheet>(Resources.Load<TextAsset>("DataSheet").text);
+		DataSheet = JsonUtility.FromJson<ParsedDataSheet>(TRResources.Load<TextAsset>("DataSheet").text);
 		// A new player starts with the sheet's first character and ride selected.
 		PlayerData = new PlayerData();
 		PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier = DataSheet.Characters.rows[0].identifier;

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-// Offers the currency the player lacks, for the amount that is missing.
+// Offers the currency the player lacks.
 public class IAPInstantBuyCurrencyPopupView : MonoBehaviour
 {
 	private int amount;

@@ -1,4 +1,3 @@
-// Runs the tutorial.
 public class TutorialManager
 {
 	// The running tutorial step, -1 when no tutorial runs.

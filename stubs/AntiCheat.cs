@@ -13,7 +13,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
 		public static implicit operator ObscuredInt(int value) { return new ObscuredInt(value); }
 		public static implicit operator int(ObscuredInt value) { return value.hiddenValue; }
-		public static ObscuredInt operator ++(ObscuredInt value) { return value.hiddenValue + 1; }
 		public static bool operator ==(ObscuredInt a, ObscuredInt b) { return a.hiddenValue == b.hiddenValue; }
 		public static bool operator !=(ObscuredInt a, ObscuredInt b) { return a.hiddenValue != b.hiddenValue; }
 
@@ -28,7 +27,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	{
 		[SerializeField] string hiddenValue;
 
-		ObscuredString() { }
 		ObscuredString(string value) { hiddenValue = value; }
 
 		public static implicit operator ObscuredString(string value) { return value == null ? null : new ObscuredString(value); }

@@ -6,7 +6,7 @@ using EventData = System.Collections.Generic.IDictionary<string, object>;
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+	public enum AnalyticsResult { Ok }
 
 	public static class AnalyticsEvent
 	{
@@ -45,7 +45,6 @@ namespace UnityEngine.Analytics
 
 	public static class Analytics
 	{
-		public static AnalyticsResult CustomEvent(string customEventName) { return AnalyticsEvent.Record(customEventName, null); }
 		public static AnalyticsResult CustomEvent(string customEventName, EventData eventData) { return AnalyticsEvent.Record(customEventName, eventData); }
 	}
 }

@@ -218,18 +218,7 @@ namespace UnityEngine
 		Dutch = 9,
 		English = 10,
 		French = 14,
-		German = 15,
-		Italian = 21,
-		Japanese = 22,
-		Korean = 23,
-		Polish = 27,
-		Portuguese = 28,
-		Russian = 30,
-		Spanish = 34,
-		Swedish = 35,
-		Turkish = 37,
 		ChineseSimplified = 40,
-		ChineseTraditional = 41,
 		Unknown = 42,
 	}
 
@@ -237,11 +226,8 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, SystemLanguage> languages = new Dictionary<string, SystemLanguage>
 		{
-			{ "en", SystemLanguage.English }, { "nl", SystemLanguage.Dutch }, { "de", SystemLanguage.German },
-			{ "fr", SystemLanguage.French }, { "es", SystemLanguage.Spanish }, { "it", SystemLanguage.Italian },
-			{ "pt", SystemLanguage.Portuguese }, { "ru", SystemLanguage.Russian }, { "ja", SystemLanguage.Japanese },
-			{ "ko", SystemLanguage.Korean }, { "zh", SystemLanguage.Chinese }, { "tr", SystemLanguage.Turkish },
-			{ "sv", SystemLanguage.Swedish }, { "pl", SystemLanguage.Polish },
+			{ "en", SystemLanguage.English }, { "nl", SystemLanguage.Dutch }, { "fr", SystemLanguage.French },
+			{ "zh", SystemLanguage.Chinese },
 		};
 
 		// Settable in the stand-in: false is edit mode.

@@ -18,14 +18,9 @@ namespace UnityEngine
 		public float magnitude { get { return (float)Math.Sqrt(sqrMagnitude); } }
 		public static float SqrMagnitude(Vector2 a) { return a.sqrMagnitude; }
 
-		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		public static bool operator ==(Vector2 a, Vector2 b) { return (a - b).sqrMagnitude < 9.99999944E-11f; }
 		public static bool operator !=(Vector2 a, Vector2 b) { return !(a == b); }
-		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 
 		public override string ToString() { return string.Format("({0:F2}, {1:F2})", x, y); }
 	}
@@ -55,7 +50,6 @@ namespace UnityEngine
 
 		public static float SqrMagnitude(Vector3 a) { return a.sqrMagnitude; }
 		public static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
-		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 Min(Vector3 a, Vector3 b) { return new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z)); }
 		public static Vector3 Max(Vector3 a, Vector3 b) { return new Vector3(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z)); }
 
@@ -129,12 +123,6 @@ namespace UnityEngine
 				(1 - (yy + zz)) * p.x + (xy - wz) * p.y + (xz + wy) * p.z,
 				(xy + wz) * p.x + (1 - (xx + zz)) * p.y + (yz - wx) * p.z,
 				(xz - wy) * p.x + (yz + wx) * p.y + (1 - (xx + yy)) * p.z);
-		}
-
-		public static Quaternion Inverse(Quaternion q)
-		{
-			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
-			return n > 0 ? new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n) : identity;
 		}
 
 		// Turns Z onto forward and Y as near upwards as it goes.
@@ -295,7 +283,6 @@ namespace UnityEngine
 		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Min(float a, float b) { return a < b ? a : b; }
 		public static int Min(int a, int b) { return a < b ? a : b; }
-		public static float Abs(float f) { return Math.Abs(f); }
 		public static float Clamp(float value, float min, float max) { return value < min ? min : value > max ? max : value; }
 		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
 		public static float Clamp01(float value) { return Clamp(value, 0, 1); }

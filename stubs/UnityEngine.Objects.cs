@@ -25,8 +25,6 @@ namespace UnityEngine
 		public override int GetHashCode() { return id; }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null, false); }
-
 		// Copies the object with its components and children; references to objects inside the copied
 		// hierarchy point to their copies.
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object
@@ -40,12 +38,6 @@ namespace UnityEngine
 			GameObject copy = source.CloneTree(map);
 			copy.suspended = true;
 			copy.name = source.name + "(Clone)";
-			if (worldPositionStays)
-			{
-				copy.transform.localPosition = source.transform.position;
-				copy.transform.localRotation = source.transform.rotation;
-				copy.transform.localScale = source.transform.lossyScale;
-			}
 			copy.transform.SetParent(parent, worldPositionStays);
 			foreach (var pair in map)
 				if (pair.Key is Component && !(pair.Key is Transform))
@@ -245,7 +237,6 @@ namespace UnityEngine
 		public Transform transform { get { return go.transform; } }
 
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
 
 		internal virtual void Refresh() { }
 
@@ -296,29 +287,13 @@ namespace UnityEngine
 			set { position0 = parentTransform == null ? value : parentTransform.worldToLocalMatrix.MultiplyPoint3x4(value); }
 		}
 
-		public Quaternion rotation
-		{
-			get { return parentTransform == null ? rotation0 : parentTransform.rotation * rotation0; }
-			set { rotation0 = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
-		}
-
-		public Vector3 lossyScale { get { return parentTransform == null ? scale0 : Vector3.Scale(parentTransform.lossyScale, scale0); } }
-
+		// Local values are kept: every caller passes worldPositionStays false.
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == null) p = null; // a destroyed parent is none
-			Vector3 pos = position, scale = lossyScale;
-			Quaternion rot = rotation;
 			Detach();
 			parentTransform = p;
 			if (p != null) p.children.Add(this);
-			if (worldPositionStays)
-			{
-				position = pos;
-				rotation = rot;
-				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				localScale = new Vector3(ps.x == 0 ? 0 : scale.x / ps.x, ps.y == 0 ? 0 : scale.y / ps.y, ps.z == 0 ? 0 : scale.z / ps.z);
-			}
 			go.RefreshTree();
 		}
 
@@ -441,18 +416,15 @@ namespace UnityEngine
 	{
 		readonly string content;
 
-		public TextAsset() : this(string.Empty) { }
 		public TextAsset(string text) { content = text; }
 
 		public string text { get { return content; } }
-		public override string ToString() { return content; }
 	}
 
 	public class Font : Object
 	{
 		static string[] installed;
 
-		public Font() { }
 		public Font(string name) { this.name = name; }
 
 		// The machine's font families, as fc-list names them.

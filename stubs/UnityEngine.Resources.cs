@@ -11,11 +11,11 @@ using System.Text.Json;
 namespace UnityEngine
 {
 	// Reads <program dir>/Resources/<path>: a ScriptableObject of the asked type from <path>.asset
-	// holding JSON, or a TextAsset from <path>.txt, .json or .bytes. Loaded assets are kept.
+	// holding JSON, or a TextAsset from <path>.txt or .json. Loaded assets are kept.
 	public static class Resources
 	{
 		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-		static readonly string[] textExtensions = { ".txt", ".json", ".bytes" };
+		static readonly string[] textExtensions = { ".txt", ".json" };
 
 		static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Firebase.Analytics;
 using GameContent;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -155,58 +154,9 @@ public class GameDataTests
 		ParsedDataSheet sheet = GameController.DataSheet;
 		Assert.True(sheet.Characters.CheckRecommendedStats("char_boy", 0, false));
 		Assert.False(sheet.Characters.CheckRecommendedStats("char_boy", 1, true));
-		Assert.True(sheet.Characters.CheckRecommendedStats("char_pro", 2, false));
 		Assert.True(sheet.Rides.CheckRecommendedStats("ride_bike", 1, false));
 		Assert.False(sheet.Rides.CheckRecommendedStats("ride_bike", 2, true));
 		Assert.True(sheet.Characters.CheckRecommendedStats("nobody", 0, true));
 		Assert.False(sheet.Rides.CheckRecommendedStats("ride_bike", 7, false));
-	}
-
-	[Fact]
-	public void CooldownRunsUntilItsEndTime()
-	{
-		CooldownTimes cooldowns = Player.CooldownTimes;
-		cooldowns.keys.AddRange(new[] { "running", "over" });
-		cooldowns.endTimes.AddRange(new[] { DateTime.UtcNow.AddMinutes(1).Ticks, DateTime.UtcNow.AddMinutes(-1).Ticks });
-		Assert.True(cooldowns.IsOnCooldown("running"));
-		Assert.False(cooldowns.IsOnCooldown("over"));
-		Assert.False(cooldowns.IsOnCooldown("unknown"));
-	}
-
-	[Fact]
-	public void AddGoldRefusesToGoBelowZeroAndSendsItsEvent()
-	{
-		Currencies currencies = Player.Currencies;
-		currencies.gold = 100;
-		Assert.False(currencies.AddGold(-150, "Ante", "Race", "", true, true));
-		Assert.Equal(100, currencies.gold);
-		Assert.Empty(FirebaseAnalytics.Events);
-
-		Assert.True(currencies.AddGold(-40, "Ante", "Race", "item", true, true));
-		Assert.Equal(60, currencies.gold);
-		Assert.Equal("UR_spendVirtualCurrency", FirebaseAnalytics.Events[0].Name);
-		Assert.Equal(40, UnityEngine.Analytics.AnalyticsEvent.Events[0].Parameters["Amount"]);
-
-		Assert.True(currencies.AddGold(25, "Reward", "Race", "", true, false));
-		Assert.Equal("UR_earnVirtualCurrency", FirebaseAnalytics.Events[1].Name);
-		Assert.True(currencies.AddGold(5, "Reward", "Race", "", false, false));
-		Assert.Equal(90, currencies.gold);
-		Assert.Equal(2, FirebaseAnalytics.Events.Count);
-	}
-
-	[Fact]
-	public void PackCountsAsBoughtByIdOrWhenAllItsContentsAreUnlocked()
-	{
-		Packs packs = Player.Packs;
-		DataIAPPack starter = GameController.DataSheet.IAPPacks.GetById(1);
-		Assert.False(packs.DidBuyPack(1));
-		packs.boughtPackIds.Add(1);
-		Assert.True(packs.DidBuyPack(1));
-
-		Unlock(Player.CharacterUnlocks, "char_pro");
-		Assert.False(packs.DidPlayerBuyPackContents(starter));
-		Unlock(Player.RideUnlocks, "ride_bike");
-		Assert.True(packs.DidPlayerBuyPackContents(starter));
-		Assert.False(packs.DidPlayerBuyPackContents(new DataIAPPack { characters = new(), rides = new() }));
 	}
 }

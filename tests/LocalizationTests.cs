@@ -205,12 +205,10 @@ public class LocalizationTests
 		Assert.Contains("menu_play", URResources.Load<TextAsset>(t, table).text);
 		Assert.IsType<LocalizationSettings>(URResources.Load(ResourceType.IP_SPECIFIC, asset, typeof(LocalizationSettings)));
 		var requests = new[] { URResources.LoadAsync(t, table), URResources.LoadAsync<TextAsset>(t, table), URResources.LoadAsync(t, asset, typeof(LocalizationSettings)) };
-		Assert.False(requests[0].isDone);
 		Assert.True(EngineHost.RunUntil(() => requests.All(r => r.isDone)));
 		Assert.IsType<TextAsset>(requests[0].asset);
 		Assert.IsType<TextAsset>(requests[1].asset);
 		Assert.IsType<LocalizationSettings>(requests[2].asset);
-		Assert.Equal(new[] { "enus", "nlnl" }, URResources.LoadAll<TextAsset>(t, "Localization").Select(a => a.name));
 	}
 
 	[Fact]

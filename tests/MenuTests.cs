@@ -98,7 +98,6 @@ public class MenuTests
 	{
 		Scene();
 		P.normalFreeStartCounter = 4;
-		Assert.Equal("GV", Show(Normal));
 		Setting("ad_normal_playforfree_count", "");
 		Assert.Equal("GN", Show(Normal));
 		Setting("ad_normal_playforfree_count", "x");

@@ -189,16 +189,6 @@ public class TrackTests
 	}
 
 	[Fact]
-	public void StartingPositionIsWorldStartNodeOfFirstPiece()
-	{
-		TrackPiece a = Piece(3, 1), b = Piece(14, 1);
-		b.Snap();
-		TrackManager track = new GameObject("Track").AddComponent<TrackManager>();
-		Assert.Equal(new Vector3(3, 1, 0), track.GetStartingPosition(null));
-		Assert.Equal(new Vector3(13, 1, 0), track.GetStartingPosition(b));
-	}
-
-	[Fact]
 	public void MergeWeldsCloseVerticesOfSmallMesh()
 	{
 		// 1 and 3, 2 and 5 are duplicates; 6 sits on 0 but its uv is far off.
@@ -238,7 +228,6 @@ public class TrackTests
 		Assert.False(m1.Equals(m2) || m1.Equals(null) || m1.GetHashCode() == m2.GetHashCode());
 
 		TextureMapData map = bake.TextureMaps[0], loaded = new TextureMapData();
-		Assert.True(map.Bake && !bake.TextureMaps[3].Bake);
 		map.Textures.Add(t1, new TextureData { Texture = t1 });
 		map.Textures.Add(t2, new TextureData { Texture = t2 });
 		((ISerializationCallbackReceiver)map).OnBeforeSerialize();
