@@ -55,7 +55,7 @@ public class LimitedTimeOfferView : MonoBehaviour
   {
     get
     {
-      return packButtonView1.IsShowing || storeButtonView.IsShowing;
+      return packButtonView1.IsShowing || packButtonView2.IsShowing || storeButtonView.IsShowing;
     }
   }
 

@@ -26,9 +26,7 @@ public class TSLabelLocalization : MonoBehaviour
   void Start()
   {
     TSLocalization = TSLocalization.Instance;
-    // The label stays untranslated if languages are not loaded yet, and it does not subscribe for
-    // later updates.
-    if (!global::TSLocalization.IsLocalizationEnabled || !TSLocalization.IsLanguagesSet)
+    if (!global::TSLocalization.IsLocalizationEnabled)
     {
       return;
     }
@@ -42,6 +40,12 @@ public class TSLabelLocalization : MonoBehaviour
       return;
     }
 
+    //if new language has been set, change the text and font to the new language.
+    TSLocalization.OnLocalizationUpdated += UpdateText;
+    // While the languages still load, the update above sets the text and font once they are set.
+    if (!TSLocalization.IsLanguagesSet)
+      return;
+
     //If the translation key variable is set, Set the text using the given key
     if (!string.IsNullOrEmpty(key))
       SetText(text, key);
@@ -50,9 +54,6 @@ public class TSLabelLocalization : MonoBehaviour
     {
       SetLabelFont(text);
     }
-
-    //if new language has been set, change the text and font to the new language.
-    TSLocalization.OnLocalizationUpdated += UpdateText;
   }
 
   void OnValidate()

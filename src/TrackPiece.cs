@@ -204,6 +204,7 @@ public class TrackPiece : Piece
 			}
 			else if ((startv != Vector3.zero) && (startv.sqrMagnitude < endv.sqrMagnitude)) {
 				SetNeighbor(null, true);
+				SetNeighbor(null, false);
 			}
 			else if ((endv != Vector3.zero) && (endv.sqrMagnitude < (SnapDistance * SnapDistance))) {
 				SnapToPiece(end, false);
@@ -211,6 +212,8 @@ public class TrackPiece : Piece
 				SetNeighbor(null, true);
 			}
 			else {
+				if (startv.sqrMagnitude >= (SnapDistance * SnapDistance))
+					SetNeighbor(null, true);
 				SetNeighbor(null, false);
 			}
 		}
@@ -266,12 +269,12 @@ public class TrackPiece : Piece
         // Positions before 0 or past MeshLength are read from the neighbour's curve, mapped into
         // this piece's local space, so vertices overhanging the ends line up with the next piece.
         if ((x < 0) && (Neighbors[0] != null)) {
-            if(!Neighbors[0].Curve) Debug.LogError("Trackpiece has no Curve");
+            if(!Neighbors[0].Curve) { Debug.LogError("Trackpiece has no Curve"); return Curve.EvaluateUpFrameED(x / MeshLength); }
             Matrix4x4 neighinv = transform.worldToLocalMatrix * Neighbors[0].transform.localToWorldMatrix;
             return neighinv * Neighbors[0].Curve.EvaluateUpFrameED((x / Neighbors[0].MeshLength) + 1);
         }
         if ((x > MeshLength) && (Neighbors[1] != null)) {
-			if(!Neighbors[1].Curve) Debug.LogError("Trackpiece has no Curve");
+			if(!Neighbors[1].Curve) { Debug.LogError("Trackpiece has no Curve"); return Curve.EvaluateUpFrameED(x / MeshLength); }
             
             Matrix4x4 neighinv = transform.worldToLocalMatrix * Neighbors[1].transform.localToWorldMatrix;
             return neighinv * Neighbors[1].Curve.EvaluateUpFrameED((x - MeshLength) / Neighbors[1].MeshLength);
@@ -404,22 +407,23 @@ public class TrackPiece : Piece
 			if (assign == i)
 			{
 				verts[id] = oldVerts[i];
-				normals[id] = oldNormals[i];
+				// A channel that the mesh lacks stays empty.
+				if (normals.Length > 0) normals[id] = oldNormals[i];
 				uvs[id] = oldUVs[i];
-				uv2[id] = oldUv2[i];
-				colors[id] = oldColors[i];
-				tangents[id] = oldTangents[i];
+				if (uv2.Length > 0) uv2[id] = oldUv2[i];
+				if (colors.Length > 0) colors[id] = oldColors[i];
+				if (tangents.Length > 0) tangents[id] = oldTangents[i];
 	 
 				finalMapping[i] = id;
 				id++;
 			}
 		}
 		Array.Resize(ref verts, id);
-		Array.Resize(ref normals, id);
+		Array.Resize(ref normals, Mathf.Min(id, normals.Length));
 		Array.Resize(ref uvs, id);
-		Array.Resize(ref uv2, id);
-		Array.Resize(ref colors, id);
-		Array.Resize(ref tangents, id);
+		Array.Resize(ref uv2, Mathf.Min(id, uv2.Length));
+		Array.Resize(ref colors, Mathf.Min(id, colors.Length));
+		Array.Resize(ref tangents, Mathf.Min(id, tangents.Length));
 	 
 		Mesh newMesh = new Mesh();
 		newMesh.vertices = verts;
@@ -503,6 +507,9 @@ public class TrackPiece : Piece
 		}
 
 		filterMesh.CombineMeshes(combines.ToArray(), mergeSubMeshes: false, useMatrices: false);
+		// The per-material meshes are needed only for combining.
+		for (int i = 0; i < combines.Count; ++i)
+			DestroyImmediate(combines[i].mesh);
 
 		Vector3[] vertices = filterMesh.vertices;
 		Vector3[] normals = filterMesh.normals;
@@ -709,8 +716,19 @@ public class TrackPiece : Piece
 		}
 	}
 
+	void OnDestroy()
+	{
+		// The built meshes belong to this piece alone.
+		if (filterMesh != null)
+			DestroyImmediate(filterMesh);
+		if (colliderMesh != null)
+			DestroyImmediate(colliderMesh);
+	}
+
 	private void OnValidate()
 	{
+		if (WorldSettings.Count == 0)
+			WorldSettings.Add(new WorldSpecificSettings());
 		if (Knots.Count == 0)
 			Knots.Add(TrackSegmentKnot.Default);
 		for (int i = 0; i < WorldSettings.Count; ++i) {

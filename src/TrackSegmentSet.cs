@@ -29,7 +29,8 @@ public class TrackSegmentSet : ScriptableObject
 	
 	public void OnEnable()
 	{
-		EmptyMesh = new Mesh();
+		if (EmptyMesh == null)
+			EmptyMesh = new Mesh();
 	}
 	
 	public TrackSegment GetSegment(KnotType start, KnotType end)

@@ -266,7 +266,7 @@ public static class UREvents
         // The date is sent as an ISO 8601 style string with milliseconds and the offset marker;
         // the K specifier writes the offset only as far as the DateTime kind allows, so an
         // unspecified kind gives no offset at all.
-        Parameter purchaseDateParameter = GetNewFirebaseParameter(C_OriginalPurchaseDate, originalPurchaseDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK"));
+        Parameter purchaseDateParameter = GetNewFirebaseParameter(C_OriginalPurchaseDate, originalPurchaseDate.ToString("yyyy-MM-dd'T'HH:mm:ss.fffK", System.Globalization.CultureInfo.InvariantCulture));
         Sex sex = PlayerData.CharacterSkinSelections.GetSelectedGender();
         string genderPurchased = (sex == Sex.Male) ? C_MALE : C_FEMALE;
         Parameter genderParameter = GetNewFirebaseParameter(C_SelectedGender, genderPurchased);

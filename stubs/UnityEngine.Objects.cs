@@ -71,6 +71,8 @@ namespace UnityEngine
 			}
 		}
 
+		public static void DestroyImmediate(Object obj) { Destroy(obj); }
+
 		public static T FindObjectOfType<T>() where T : Object
 		{
 			T[] all = FindObjectsOfType<T>();
@@ -152,6 +154,8 @@ namespace UnityEngine
 					AddComponent(r.m_Type0);
 			Component c = AddRaw(componentType);
 			c.Refresh();
+			// As the editor does, a script added in edit mode gets OnValidate.
+			if (!Application.isPlaying) Messages.Send(c, "OnValidate");
 			return c;
 		}
 

@@ -123,18 +123,20 @@ public class LocalizationTests
 	}
 
 	[Fact]
-	public void EarlyOrManualLabelKeepsItsText()
+	public void EarlyLabelTranslatesOnceLoadedManualKeepsItsText()
 	{
 		var early = Label("menu_play");
 		EngineHost.RunFrame();
 		var loc = TSLocalization.Instance;
 		EngineHost.RunUntil(() => loc.isInitialized);
+		Assert.Equal("Play", early.text);
+		Assert.Same(loc.GetFont(early.fontSize), early.font);
 		var manual = Label("menu_play");
 		manual.text = "x";
 		Set(manual.GetComponent<TSLabelLocalization>(), "localizeAutomatically", false);
 		EngineHost.RunFrame();
 		Load(loc, "nl-NL");
-		Assert.Equal("", early.text);
+		Assert.Equal("Spelen", early.text);
 		Assert.Equal("x", manual.text);
 		Assert.Same(loc.GetFont(manual.fontSize), manual.font);
 	}

@@ -160,7 +160,7 @@ public class TrackTests
 	}
 
 	[Fact]
-	public void PieceDroppedIntoGapSnapsBothEndsAtOnce()
+	public void PieceDroppedIntoGapSnapsBothEndsAtOnceAndDraggedAwayLetsGoOfBoth()
 	{
 		TrackPiece a = Piece(0), c = Piece(20), b = Piece(10.5f, 0.5f);
 		b.Snap();
@@ -168,6 +168,11 @@ public class TrackTests
 		Assert.Equal(new[] { a, c }, b.Neighbors);
 		Assert.Same(b, a.Neighbors[1]);
 		Assert.Same(b, c.Neighbors[0]);
+		b.transform.position = new Vector3(50, 20, 0);
+		b.Snap();
+		Assert.Equal(new TrackPiece[2], b.Neighbors);
+		Assert.Null(a.Neighbors[1]);
+		Assert.Null(c.Neighbors[0]);
 	}
 
 	[Fact]
@@ -186,6 +191,10 @@ public class TrackTests
 		p.WorldSettings.Add(new TrackPiece.WorldSpecificSettings { Knots = { Knot(9, Color.black) } });
 		p.WorldIndex = 5;
 		Assert.Equal(9, p.FirstSegmentKnot.Speed);
+		// Added in the editor, a piece gets one world with the default knot.
+		Application.isPlaying = false;
+		TrackPiece added = new GameObject("Added").AddComponent<TrackPiece>();
+		Assert.Equal(new[] { TrackSegmentKnot.Default }, added.Knots);
 	}
 
 	[Fact]
@@ -207,6 +216,14 @@ public class TrackTests
 		Assert.Equal(new[] { v[0], v[1], v[2], v[4], v[6] }, r.vertices);
 		Assert.Equal(Vector2.one, r.uv[4]);
 		Assert.Equal(new[] { 0, 1, 2, 1, 3, 2, 4, 1, 2 }, r.GetIndices(0));
+		// Channels that the mesh lacks stay empty.
+		Mesh bare = new Mesh();
+		bare.vertices = v;
+		bare.uv = uv;
+		bare.SetIndices(m.GetIndices(0), MeshTopology.Triangles, 0);
+		r = TrackPiece.MergeVertices(bare, 0.01f, 0.1f);
+		Assert.Equal(new[] { 0, 1, 2, 1, 3, 2, 4, 1, 2 }, r.GetIndices(0));
+		Assert.Equal(0, r.normals.Length + r.colors.Length + r.uv2.Length + r.tangents.Length);
 	}
 
 	[Fact]

@@ -143,6 +143,7 @@ public class TextureMapData : ISerializationCallbackReceiver
   /// </summary>
   void ISerializationCallbackReceiver.OnAfterDeserialize()
   {
+    Textures.Clear();
     if (null != SerializedTextures)
     {
       foreach (var Data in SerializedTextures)
