@@ -156,8 +156,7 @@ public class TrackPiece : Piece
 	{
 		// Find closest start and end
 		Pieces.Sort((TrackPiece p1, TrackPiece p2) => {
-			Vector3 v1 = GetSnapVector(p1, true);
-			return v1.sqrMagnitude.CompareTo(GetSnapVector(p2, true).sqrMagnitude);
+			return GetSnapVector(p1, true).sqrMagnitude.CompareTo(GetSnapVector(p2, true).sqrMagnitude);
 		});
 
 		TrackPiece start = null;
@@ -168,8 +167,7 @@ public class TrackPiece : Piece
 			}
 
 		Pieces.Sort((TrackPiece p1, TrackPiece p2) => {
-			Vector3 v1 = GetSnapVector(p1, false);
-			return v1.sqrMagnitude.CompareTo(GetSnapVector(p2, false).sqrMagnitude);
+			return GetSnapVector(p1, false).sqrMagnitude.CompareTo(GetSnapVector(p2, false).sqrMagnitude);
 		});
 
 		TrackPiece end = null;
@@ -270,14 +268,14 @@ public class TrackPiece : Piece
         // this piece's local space, so vertices overhanging the ends line up with the next piece.
         if ((x < 0) && (Neighbors[0] != null)) {
             if(!Neighbors[0].Curve) { Debug.LogError("Trackpiece has no Curve"); return Curve.EvaluateUpFrameED(x / MeshLength); }
-            Matrix4x4 neighinv = transform.worldToLocalMatrix * Neighbors[0].transform.localToWorldMatrix;
-            return neighinv * Neighbors[0].Curve.EvaluateUpFrameED((x / Neighbors[0].MeshLength) + 1);
+            Matrix4x4 neighborToLocal = transform.worldToLocalMatrix * Neighbors[0].transform.localToWorldMatrix;
+            return neighborToLocal * Neighbors[0].Curve.EvaluateUpFrameED((x / Neighbors[0].MeshLength) + 1);
         }
         if ((x > MeshLength) && (Neighbors[1] != null)) {
 			if(!Neighbors[1].Curve) { Debug.LogError("Trackpiece has no Curve"); return Curve.EvaluateUpFrameED(x / MeshLength); }
             
-            Matrix4x4 neighinv = transform.worldToLocalMatrix * Neighbors[1].transform.localToWorldMatrix;
-            return neighinv * Neighbors[1].Curve.EvaluateUpFrameED((x - MeshLength) / Neighbors[1].MeshLength);
+            Matrix4x4 neighborToLocal = transform.worldToLocalMatrix * Neighbors[1].transform.localToWorldMatrix;
+            return neighborToLocal * Neighbors[1].Curve.EvaluateUpFrameED((x - MeshLength) / Neighbors[1].MeshLength);
         }
         return Curve.EvaluateUpFrameED(x / MeshLength);
     }
@@ -363,7 +361,7 @@ public class TrackPiece : Piece
 			redirect[i] = i;
 	 
 		float threshold = Threshold * Threshold;
-		float weldShUV = UVThreshold * UVThreshold;
+		float uvThreshold = UVThreshold * UVThreshold;
 		for (int bin = 0; bin < bins.Length; ++bin)
 		{
 			int binBelow = Mathf.Max(0, bin - 1);
@@ -383,15 +381,15 @@ public class TrackPiece : Piece
 						float d = Vector3.SqrMagnitude(oldVerts[v2] - oldVerts[v1]);
 						if (d < threshold)
 						{
-							float dSh = Vector2.SqrMagnitude(oldUVs[v2] - oldUVs[v1]);
-							if (dSh < weldShUV)
+							float dUV = Vector2.SqrMagnitude(oldUVs[v2] - oldUVs[v1]);
+							if (dUV < uvThreshold)
 							{
 								// Each vertex is redirected toward a smaller index, so the chains
 								// followed below always end at a vertex that maps to itself.
-								int lowV = Mathf.Max(v2, v1);
-								int highV = Mathf.Min(v2, v1);
-								if (redirect[lowV] >= highV)
-									redirect[lowV] = highV;
+								int highV = Mathf.Max(v2, v1);
+								int lowV = Mathf.Min(v2, v1);
+								if (redirect[highV] >= lowV)
+									redirect[highV] = lowV;
 							}
 						}
 					}
@@ -443,11 +441,7 @@ public class TrackPiece : Piece
 				while (redirect[o] != o)
 					o = redirect[o];
 	 
-				int remap = redirect[o];
-				int final = finalMapping[remap];
-				o = final;
-	 
-				inds[i] = o;
+				inds[i] = finalMapping[o];
 			}
 			newMesh.SetIndices(inds, topo, submesh);
 		}
@@ -466,7 +460,7 @@ public class TrackPiece : Piece
 		// Segment meshes span knot pairs; with a back neighbour the final padding knot is left out
 		// of the segment count.
 		int knotLength = knots.Length - ((Neighbors[1] == null)? 1:2);
-		Matrix4x4 transform = Matrix4x4.identity;
+		Matrix4x4 segmentMatrix = Matrix4x4.identity;
 
 		int materialCount = SegmentSet.Materials.Length;
 		List<CombineInstance> combines = new List<CombineInstance>();
@@ -484,10 +478,10 @@ public class TrackPiece : Piece
 				CombineInstance c = combine;
 				// Segments are laid along local X, centred half a segment back, and then bent onto
 				// the curve vertex by vertex using that X.
-				transform.m03 = (i - 0.5f) * SegmentSet.SegmentLength;
+				segmentMatrix.m03 = (i - 0.5f) * SegmentSet.SegmentLength;
 				c.mesh = mesh;
 				c.subMeshIndex = 0;
-				c.transform = transform;
+				c.transform = segmentMatrix;
 				submeshCombines.Add(c);
 			}
 
@@ -517,14 +511,14 @@ public class TrackPiece : Piece
 		Vector2[] uv2s = new Vector2[vertices.Length];
 		Vector4[] tangents = new Vector4[vertices.Length];
 		for (int i = 0; i < filterMesh.vertexCount; ++i) {
-			Matrix4x4 transform2 = EvaluateUpFrame(vertices[i].x);
+			Matrix4x4 upFrame = EvaluateUpFrame(vertices[i].x);
 			
-			float extraVertex = (vertices[i].x / SegmentSet.SegmentLength) + 0.5f;
+			float segmentPosition = (vertices[i].x / SegmentSet.SegmentLength) + 0.5f;
 			
 			// uv2s is freshly allocated, so subInd is always 0 here and the lerp just picks
 			// knots[ind].Speed.
 			float subInd = uv2s[i].x;
-			int ind = Mathf.Clamp(Mathf.RoundToInt(extraVertex - subInd), 0, knotLength - 1);
+			int ind = Mathf.Clamp(Mathf.RoundToInt(segmentPosition - subInd), 0, knotLength - 1);
 			colors[i] = knots[ind].Color;
 			uv2s[i].x = Mathf.Lerp(knots[ind].Speed, knots[ind + 1].Speed, subInd);
 			uv2s[i].y = 1;
@@ -533,8 +527,8 @@ public class TrackPiece : Piece
 			// X becomes distance along the curve; the up-frame places the cross-section at that
 			// point.
 			vertices[i].x = 0;
-			vertices[i] = transform2.MultiplyPoint3x4(vertices[i]);
-			normals[i] = transform2.MultiplyVector(normals[i]);
+			vertices[i] = upFrame.MultiplyPoint3x4(vertices[i]);
+			normals[i] = upFrame.MultiplyVector(normals[i]);
 		}
 
 		filterMesh.vertices = vertices;
@@ -560,7 +554,7 @@ public class TrackPiece : Piece
 		int knotLength = 1;
 		if(Neighbors != null && Neighbors.Length >= 2)
 			knotLength = knots.Length - ((Neighbors[1] == null)? 1:2);
-		Matrix4x4 transform = Matrix4x4.identity;
+		Matrix4x4 segmentMatrix = Matrix4x4.identity;
 
 		CombineInstance combine = new CombineInstance();
 		List<CombineInstance> combines = new List<CombineInstance>();
@@ -574,10 +568,10 @@ public class TrackPiece : Piece
 				continue;
 
 			CombineInstance c = combine;
-			transform.m03 = (i - 0.5f) * SegmentSet.SegmentLength;
+			segmentMatrix.m03 = (i - 0.5f) * SegmentSet.SegmentLength;
 			c.mesh = mesh;
 			c.subMeshIndex = 0;
-			c.transform = transform;
+			c.transform = segmentMatrix;
 			combines.Add(c);
 		}
 
@@ -597,16 +591,16 @@ public class TrackPiece : Piece
 		Vector4[] tangents = new Vector4[vertexCount];
 		Color[] colors = colliderMesh.colors;
 		for (int i = 0; i < vertexCount; ++i) {
-			Matrix4x4 transform2 = EvaluateUpFrame(vertices[i].x);
+			Matrix4x4 upFrame = EvaluateUpFrame(vertices[i].x);
 			
-			float extraVertex = 0;
+			float segmentPosition = 0;
 			if (SegmentSet != null)
 			{
-				extraVertex = (vertices[i].x / SegmentSet.SegmentLength) + 0.5f;
+				segmentPosition = (vertices[i].x / SegmentSet.SegmentLength) + 0.5f;
 			}
 			
 			float subInd = 0;
-			int ind = Mathf.Clamp(Mathf.RoundToInt(extraVertex - subInd), 0, knotLength - 1);
+			int ind = Mathf.Clamp(Mathf.RoundToInt(segmentPosition - subInd), 0, knotLength - 1);
 			Vector2 uvCorrect = uvs[i];
 			// Collider UVs carry sideways position and knot acceleration; the source UVs move to
 			// uv2, where StickyOverride forces X to 1.
@@ -617,9 +611,9 @@ public class TrackPiece : Piece
 				uv2s[i].x = 1;
 
 			vertices[i].x = 0;
-			vertices[i] = transform2.MultiplyPoint3x4(vertices[i]);
-			normals[i] = transform2.Normal();
-			tangents[i] = transform2.Tangent();
+			vertices[i] = upFrame.MultiplyPoint3x4(vertices[i]);
+			normals[i] = upFrame.Normal();
+			tangents[i] = upFrame.Tangent();
 		}
 
 		colliderMesh.vertices = vertices;
