@@ -5,7 +5,7 @@ using UnityEngine;
 public class TrackSegmentKnot
 {
 	/// <summary>
-	/// Must match the multiplier in TrackSegmentSet.GetSegment, which indexes start * 4 + end.
+	/// TrackSegmentSet.GetSegment indexes its table by start * typeCount + end.
 	/// </summary>
 	public const int typeCount = 4;
 

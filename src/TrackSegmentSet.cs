@@ -37,9 +37,7 @@ public class TrackSegmentSet : ScriptableObject
 	{
 		// Segments is a 4x4 table of start and end knot types; e.g. start 1 and end 2 gives index
 		// 6.
-		int	index = (int)end + (int)start * 4;
-		if (Segments[index] != null)
-			return Segments[index];
-		return null;
+		int	index = (int)end + (int)start * TrackSegmentKnot.typeCount;
+		return Segments[index];
 	}
 }
