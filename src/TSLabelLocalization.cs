@@ -26,7 +26,7 @@ public class TSLabelLocalization : MonoBehaviour
   void Start()
   {
     TSLocalization = TSLocalization.Instance;
-    if (!global::TSLocalization.IsLocalizationEnabled)
+    if (!TSLocalization.IsLocalizationEnabled)
     {
       return;
     }
@@ -72,7 +72,7 @@ public class TSLabelLocalization : MonoBehaviour
   //When language changed. Set the font and the text with the key
   void UpdateText()
   {
-    if (!global::TSLocalization.IsLocalizationEnabled)
+    if (!TSLocalization.IsLocalizationEnabled)
     {
       return;
     }
@@ -87,7 +87,7 @@ public class TSLabelLocalization : MonoBehaviour
   private void SetText(Text text, string key)
   {
     // When localization is off, the key itself is shown, cut to maxCharacters.
-    if (!global::TSLocalization.IsLocalizationEnabled)
+    if (!TSLocalization.IsLocalizationEnabled)
     {
       var result = ClampText(key);
 
@@ -100,7 +100,7 @@ public class TSLabelLocalization : MonoBehaviour
     // When localizeAutomatically is false, the text is left for other code to set.
     if (localizeAutomatically)
     {
-      var result = global::TSLocalization.GetTranslation(key);
+      var result = TSLocalization.GetTranslation(key);
 
       if (forceUppercase)
         result = result.ToUpper();

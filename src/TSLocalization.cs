@@ -248,7 +248,7 @@ public class TSLocalization : Singleton<TSLocalization>
   public static string GetTranslation(string key, bool emptyStringIfNotExists = false)
   {
     //get the translation from the instance
-    return Singleton<TSLocalization>.Instance.GetTranslationInternal(key, emptyStringIfNotExists);
+    return Instance.GetTranslationInternal(key, emptyStringIfNotExists);
   }
 
   //Loads fonts based on settings. Is triggered by the localizationLabel AKA all fonts in the game
@@ -263,7 +263,7 @@ public class TSLocalization : Singleton<TSLocalization>
     }
 
     //based on the build platform it is running on pick which fonts can be used
-    var fonts = new System.Collections.Generic.List<string>();
+    var fonts = new List<string>();
     if (Application.platform == RuntimePlatform.Android)
     {
       fonts = activeLanguageSetting.useDefaultAndroidFonts;
@@ -282,7 +282,7 @@ public class TSLocalization : Singleton<TSLocalization>
     if (fonts != null && fonts.Count > 0)
     {
       //this collection is a InternalOSFont list
-      var systemFonts = new System.Collections.Generic.List<string>(Font.GetOSInstalledFontNames());
+      var systemFonts = new List<string>(Font.GetOSInstalledFontNames());
       for (var i = 0; i < fonts.Count; i++)
       {
         if (systemFonts.Contains(fonts[i]))
@@ -327,8 +327,6 @@ public class TSLocalization : Singleton<TSLocalization>
   {
     get
     {
-      if (activeLanguageSetting == null)
-        return null;
       return activeLanguageSetting;
     }
   }
