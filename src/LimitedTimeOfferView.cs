@@ -185,7 +185,7 @@ public class LimitedTimeOfferView : MonoBehaviour
       {
         packButtonView2.Hide();//hide the second purchase button
       }
-      packOffer1IsShown = true;
+      packOffer2IsShown = true;
 
     }
     else if (packButtonView2.IsShowing)//if its not on cooldown and showing it hide it

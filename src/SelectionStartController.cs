@@ -78,8 +78,8 @@ public class SelectionStartController : MonoBehaviour
 
 		string characterId = PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier;
 		string rideId = PlayerData.RideSkinSelections.mainSelectedSkin.identifier;
-		charRecommended = DataSheet.Characters.CheckRecommendedStats(characterId, (int)PlayerData.selectedLevelIndex, true);
-		rideRecommended = DataSheet.Rides.CheckRecommendedStats(rideId, (int)PlayerData.selectedLevelIndex, true);
+		charRecommended = DataSheet.Characters.CheckRecommendedStats(characterId, PlayerData.selectedLevelIndex, true);
+		rideRecommended = DataSheet.Rides.CheckRecommendedStats(rideId, PlayerData.selectedLevelIndex, true);
         dailyChallengeAnteAmount = DataSheet.DailyChallengeLeagues.GetAnteAmountForLeague(Singleton<DailyChallengeController>.Instance.League);
 
 		hasRecommendedStats = charRecommended && rideRecommended;
@@ -282,8 +282,8 @@ public class SelectionStartController : MonoBehaviour
 				Sex genderType = PlayerData.CharacterSkinSelections.GetSelectedGender();
 				string recommendedRideId = DataSheet.Levels.GetRecommendedRideById(PlayerData.selectedLevelIndex);
 				string recommendedCharId = (genderType == Sex.Male ?
-											DataSheet.Levels.GetRecommendedMaleCharacterById((int)PlayerData.selectedLevelIndex) :
-											DataSheet.Levels.GetRecommendedFemaleCharacterById((int)PlayerData.selectedLevelIndex));
+											DataSheet.Levels.GetRecommendedMaleCharacterById(PlayerData.selectedLevelIndex) :
+											DataSheet.Levels.GetRecommendedFemaleCharacterById(PlayerData.selectedLevelIndex));
 
 				bool hasRideUnlocked = PlayerData.RideUnlocks.GetRideById(recommendedRideId) != null;
 				bool hasCharacterUnlocked = PlayerData.CharacterUnlocks.GetCharacterById(recommendedCharId) != null;

@@ -33,7 +33,7 @@ public class StoreProductData
 	/// </summary>
 	public StoreProductData(DataIAPPack pack)
 	{
-		ObscuredString currentIap = pack.iapOldPrice;
+		ObscuredString oldPriceIap = pack.iapOldPrice;
 
 		// Pack - Money
 		category = "pack";
@@ -46,11 +46,11 @@ public class StoreProductData
 		{
 			// Because it should always be valid for the limited iaps, it does not matter which one we check
 			iap = pack.limitedOfferIap;
-			currentIap = pack.iap;
+			oldPriceIap = pack.iap;
 		}
 
 		Product iapItem = UnityIAP.GetProductByIAPId(iap);
-		Product oldIapItem = UnityIAP.GetProductByIAPId(currentIap);
+		Product oldIapItem = UnityIAP.GetProductByIAPId(oldPriceIap);
 		if (iapItem != null)
 		{
 			description = iapItem.metadata.localizedDescription;

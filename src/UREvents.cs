@@ -146,12 +146,12 @@ public static class UREvents
     /// <param name="location"></param>
     public static void AddDiamondEvent(int amount, string reason, string location)
     {
-        Parameter goldParameter = new Parameter(FirebaseAnalytics.ParameterValue, amount);
+        Parameter diamondParameter = new Parameter(FirebaseAnalytics.ParameterValue, amount);
 
         Parameter reasonParameter = GetNewFirebaseParameter(C_REASON, reason);
         Parameter locationParameter = GetNewFirebaseParameter(C_LOCATION, location);
 
-        LogCustomFirebaseEvent(C_EARNCURRENCY_EVENT, parameterCurrencyNameDiamond, goldParameter, reasonParameter, locationParameter);
+        LogCustomFirebaseEvent(C_EARNCURRENCY_EVENT, parameterCurrencyNameDiamond, diamondParameter, reasonParameter, locationParameter);
 
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         parameters.Add(C_LOCATION, location);
@@ -176,9 +176,9 @@ public static class UREvents
         Parameter reasonNoGaParameter = GetNewFirebaseParameter(C_REASON, reason);
 
         Parameter itemIdParameter = GetNewFirebaseParameter(C_OPTIONALITEMID, itemId);
-        Parameter goldParameter = new Parameter(FirebaseAnalytics.ParameterValue, amount);
+        Parameter diamondParameter = new Parameter(FirebaseAnalytics.ParameterValue, amount);
 
-        LogCustomFirebaseEvent(C_SPENDCURRENCY_EVENT, reasonparameter, parameterCurrencyNameDiamond, goldParameter, locationParameter, reasonNoGaParameter, itemIdParameter);
+        LogCustomFirebaseEvent(C_SPENDCURRENCY_EVENT, reasonparameter, parameterCurrencyNameDiamond, diamondParameter, locationParameter, reasonNoGaParameter, itemIdParameter);
 
         Dictionary<string, object> parameters = new Dictionary<string, object>();
         parameters.Add(C_LOCATION, location);
@@ -283,8 +283,8 @@ public static class UREvents
     public static void TrackLevelStartEvent(GameMode levelType)
     {
         string levelName = GetEventLevelName(levelType);
-        string char_Identifier = (string)PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier;
-        string ride_Identifier = (string)PlayerData.RideSkinSelections.mainSelectedSkin.identifier;
+        string char_Identifier = PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier;
+        string ride_Identifier = PlayerData.RideSkinSelections.mainSelectedSkin.identifier;
         DataCharacter character = DataSheet.Characters.GetCharacterByIdentifier(char_Identifier);
         DataRide ride = DataSheet.Rides.GetRideByIdentifier(ride_Identifier);
         string characterName = string.Empty;
@@ -316,8 +316,8 @@ public static class UREvents
     public static void TrackRestartEvent(GameMode levelType)
     {
         var levelName = GetEventLevelName(levelType);
-        string char_Identifier = (string)PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier;
-        string ride_Identifier = (string)PlayerData.RideSkinSelections.mainSelectedSkin.identifier;
+        string char_Identifier = PlayerData.CharacterSkinSelections.mainSelectedSkin.identifier;
+        string ride_Identifier = PlayerData.RideSkinSelections.mainSelectedSkin.identifier;
         DataCharacter character = DataSheet.Characters.GetCharacterByIdentifier(char_Identifier);
         DataRide ride = DataSheet.Rides.GetRideByIdentifier(ride_Identifier);
         string characterName = string.Empty;
@@ -634,7 +634,7 @@ public static class UREvents
         }
         spilIdParameters[parameters.Length] = spilUserIdParameter;
 
-        Firebase.Analytics.FirebaseAnalytics.LogEvent(eventName, spilIdParameters);
+        FirebaseAnalytics.LogEvent(eventName, spilIdParameters);
     }
 
     /// <summary>
