@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -8,7 +9,7 @@ using UnityEngine;
 [System.Serializable]
 public class LocalizationSettings : ScriptableObject
 {
-  public System.Collections.Generic.List<LanguageSetting> languageSettings = new System.Collections.Generic.List<LanguageSetting>();
+  public List<LanguageSetting> languageSettings = new List<LanguageSetting>();
 }
 
 [System.Serializable]
@@ -27,14 +28,14 @@ public class LanguageSetting
   /// <summary>
   /// Font names are tried in order, and the first one installed on the device wins.
   /// </summary>
-  public System.Collections.Generic.List<string> useDefaultAndroidFonts = new System.Collections.Generic.List<string>();
-  public System.Collections.Generic.List<string> useDefaultiOSFonts = new System.Collections.Generic.List<string>();
-  public System.Collections.Generic.List<string> useDefaultStandard = new System.Collections.Generic.List<string>();
+  public List<string> useDefaultAndroidFonts = new List<string>();
+  public List<string> useDefaultiOSFonts = new List<string>();
+  public List<string> useDefaultStandard = new List<string>();
 
   /// <summary>
   /// Per font size cache filled at run time by TSLocalization.GetFont and kept out of the
   /// inspector.
   /// </summary>
   [HideInInspector]
-  public System.Collections.Generic.Dictionary<int, Font> loadedFonts = new System.Collections.Generic.Dictionary<int, Font>();
+  public Dictionary<int, Font> loadedFonts = new Dictionary<int, Font>();
 }
